@@ -17,7 +17,7 @@ namespace OPCUASimulator.Classes
             if (max == null)
                 max = 100;
 
-            if (eDataType == VariableType.Float)
+            if (eDataType == VariableType.Double)
             {
                 double dMin = ConvertValueToInvariantCulture(min);
                 double dMax = ConvertValueToInvariantCulture(max);
