@@ -520,7 +520,11 @@ namespace OPCUASimulator
         this.NumberOfAreas = dlg.NumberOfAreas;
         // The whole tree is replaced by the single edited node.
         simulatorConfiguration.DataStructure.Nodes = new List<Node>() { dlg.GetEditedDataStructureNode() };
-        simulatorConfiguration.SaveXmlConfigurationFile(out var mater);
+        // Loaded again from the saved file, so added and renamed nodes get their full names.
+        if (simulatorConfiguration.SaveXmlConfigurationFile(out var mater))
+        {
+          simulatorConfiguration = Simulator.CreateSimulatorClassFromConfigurationFile(customConfigFile);
+        }
       }
     }
 
@@ -642,6 +646,7 @@ namespace OPCUASimulator
       }
       // Children are replaced on every expand, so values shown earlier are cleared until the next
       // read.
+      children.ForEach(child => child.Parent = data);
       data.Children = new ObservableCollection<TreeGridObject>(children);
     }
 

@@ -270,9 +270,11 @@ namespace OPCUASimulator.Classes
         public void SetSimulatorControl(SimulatorControl simulatorControl)
         {
             this.simulatorControl = simulatorControl;
+            autoTrustClientCertificates = simulatorControl.AutoTrustClientCertificates;
             if (Application != null)
             {
                 Application.SetSimulatorControl(simulatorControl);
+                Application.LoadConfiguration(true, true);
             }
         }
 
