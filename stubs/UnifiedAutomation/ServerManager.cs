@@ -46,10 +46,12 @@ namespace UnifiedAutomation.UaServer
     {
         Unknown,
         Browse,
-        Read,
-        Write
+        Read
     }
 
+    /// <summary>
+    /// The stand-in keeps no state per request, so the context holds nothing.
+    /// </summary>
     public class RequestContext
     {
         public RequestContext(ServerManager server, RequestHeader requestHeader, ServiceType serviceType)
