@@ -84,9 +84,10 @@ namespace OPCUASimulator
             }
             else if (StringStartsWithIgnoreCase(param, PORT))
             {
-              shouldSetServerPort = true;
-              // A missing, non-numeric, zero or negative port value gives 1, not the default 4840.
+              // A missing, non-numeric, zero or negative port value gives 0 and is ignored, so the
+              // configured port stays.
               serverPort = GetIntValeFromStringParam(PORT, param);
+              shouldSetServerPort = serverPort > 0;
             }
           }
         }
@@ -208,14 +209,14 @@ namespace OPCUASimulator
     {
       if (string.IsNullOrEmpty(start) || string.IsNullOrEmpty(str))
       {
-        return 1;
+        return 0;
       }
       start = start.Trim();
       str = str.Trim();
       int index = start.Length;
       if (index < 0)
       {
-        return 1;
+        return 0;
       }
       if (int.TryParse(str.Substring(index), out var intVal))
       {
@@ -223,9 +224,9 @@ namespace OPCUASimulator
         {
           return intVal;
         }
-        return 1;
+        return 0;
       }
-      return 1;
+      return 0;
     }
     public void EnsureDirectoryExists(string directoryName)
     {

@@ -44,15 +44,14 @@ namespace OPCUASimulator
             {
                 if (devicesItemSource == value)
                     return;
-                if(dataStructureNode != null && devicesItemSource != null && areasLastSelectedIndex >= 0)
-                {
-                    // Before the list is replaced, devices edited under the previously selected
-                    // area are written back into the working copy, so edits survive switching
-                    // areas. It uses the last index because AreasSelectedIndex already holds the
-                    // new area by the time this runs.
-                    dataStructureNode.Nodes[areasLastSelectedIndex].Nodes = devicesItemSource.ToList();
-                }
                 devicesItemSource = value;
+                if(dataStructureNode != null && devicesItemSource != null && AreasSelectedIndex >= 0)
+                {
+                    // Each new devices list is written through to the area at the current index, so
+                    // the working copy follows every add, remove or rename. When an area is
+                    // selected, AreasSelectedIndex already holds the new area by the time this runs.
+                    dataStructureNode.Nodes[AreasSelectedIndex].Nodes = devicesItemSource.ToList();
+                }
                 NotifyPropertyChanged("DevicesItemSource");
             }
         }
@@ -76,7 +75,6 @@ namespace OPCUASimulator
             }
         }
 
-        private int areasLastSelectedIndex;
         private int areasSelectedIndex;
         public int AreasSelectedIndex
         {
@@ -86,18 +84,22 @@ namespace OPCUASimulator
                 if (areasSelectedIndex == value)
                     return;
 
-                // The previous index is kept so the DevicesItemSource setter can write back edits
-                // to the area being left; it must be saved before the new value is stored.
-                areasLastSelectedIndex = areasSelectedIndex;
                 areasSelectedIndex = value;
+                // The device selection is cleared first, which clears the variables, so the first
+                // device of the new area loads even when the device index was already 0.
+                DevicesSelectedIndex = -1;
                 if (dataStructureNode != null && areasItemSource != null && areasSelectedIndex >= 0)
                 {
                      // Selecting an area rebuilds the device list from that area's nodes and
                      // selects the first device, which in turn loads that device's variables.
                      var area = areasItemSource[areasSelectedIndex];
-                    DevicesItemSource = new ObservableCollection<Node>(area.Nodes);
+                    DevicesItemSource = new ObservableCollection<Node>(area.Nodes ?? new List<Node>());
                     if(DevicesItemSource.Count > 0)
                         DevicesSelectedIndex = 0;
+                }
+                else
+                {
+                    DevicesItemSource = null;
                 }
                 NotifyPropertyChanged("AreasSelectedIndex");
             }
@@ -119,9 +121,15 @@ namespace OPCUASimulator
                      // Selecting a device rebuilds the variable list from that device's variables
                      // and selects the first variable when there is one.
                      var device = DevicesItemSource[devicesSelectedIndex];
-                    VariablesItemSource = new ObservableCollection<Variable>(device.Variables);
+                    VariablesItemSource = new ObservableCollection<Variable>(device.Variables ?? new List<Variable>());
                     if(VariablesItemSource.Count  > 0)
                         VariableSelectedIndex = 0;
+                }
+                else
+                {
+                    // With no device selected there are no variables to show.
+                    VariablesItemSource = null;
+                    VariableSelectedIndex = -1;
                 }
                 NotifyPropertyChanged("DevicesSelectedIndex");
             }
@@ -188,6 +196,9 @@ namespace OPCUASimulator
                 // The working copy's area list is replaced directly, not only the bound
                 // collection.
                 dataStructureNode.Nodes = list;
+                // A selected area that was dropped gives way to the last one that is left.
+                if (AreasSelectedIndex >= list.Count)
+                    AreasSelectedIndex = list.Count - 1;
                 numberOfAreas = value;
                 NotifyPropertyChanged("NumberOfAreas");
             }
@@ -216,7 +227,10 @@ namespace OPCUASimulator
             AreasItemSource = new ObservableCollection<Node>(this.dataStructureNode.Nodes);
             // With no areas, nothing is selected and the device and variable lists stay null.
             if (AreasItemSource.Count < 1)
+            {
+                AreasSelectedIndex = -1;
                 return;
+            }
             
             AreasSelectedIndex = 0;
 
@@ -226,7 +240,10 @@ namespace OPCUASimulator
             DevicesItemSource = new ObservableCollection<Node>(area.Nodes);
 
             if (DevicesItemSource.Count < 1)
+            {
+                DevicesSelectedIndex = -1;
                 return;
+            }
 
             DevicesSelectedIndex = 0;
 
@@ -261,6 +278,7 @@ namespace OPCUASimulator
             // The collection is replaced rather than added to, so the binding sees a new source
             // and NumberOfAreas is notified as well.
             AreasItemSource = new ObservableCollection<Node>(list);
+            dataStructureNode.Nodes = list;
             AreasSelectedIndex = AreasItemSource.Count - 1;
             #endregion
         }
@@ -275,10 +293,13 @@ namespace OPCUASimulator
             var list = AreasItemSource.ToList();
             list.RemoveAt(index);
             AreasItemSource = new ObservableCollection<Node>(list);
+            dataStructureNode.Nodes = list;
             // After removing the last entry the selection steps back one; removing the only entry
-            // leaves the index at -1.
+            // leaves the index at -1. The selection is cleared first, so the devices of the area
+            // that moves up load even when the index stays the same.
             if (AreasItemSource.Count <= index)
                 index--;
+            AreasSelectedIndex = -1;
             AreasSelectedIndex = index;
         }
         private void Button_Rename_Area_Click(object sender, RoutedEventArgs e)
@@ -306,6 +327,9 @@ namespace OPCUASimulator
 
         private void Button_Add_New_Motor_Click(object sender, RoutedEventArgs e)
         {
+            // Without a selected area there is no device list to add to.
+            if (DevicesItemSource == null)
+                return;
             var device = Node.CreateDefaultMotorNode(DevicesItemSource.Count + 1);
             #region adding Device at runtime to see if the observableCollection updates as it should
             var list = DevicesItemSource.ToList();
@@ -316,6 +340,8 @@ namespace OPCUASimulator
         }
         private void Button_Add_New_Controller_Click(object sender, RoutedEventArgs e)
         {
+            if (DevicesItemSource == null)
+                return;
             var device = Node.CreateDefaultControllerNode(DevicesItemSource.Count + 1);
             #region adding Device at runtime to see if the observableCollection updates as it should
             var list = DevicesItemSource.ToList();
@@ -337,6 +363,8 @@ namespace OPCUASimulator
             DevicesItemSource = new ObservableCollection<Node>(list);
             if (DevicesItemSource.Count <= index)
                 index--;
+            // Cleared first, so the variables of the device that moves up load.
+            DevicesSelectedIndex = -1;
             DevicesSelectedIndex = index;
         }
         private void Button_Rename_MotorOrController_Click(object sender, RoutedEventArgs e)
@@ -356,16 +384,15 @@ namespace OPCUASimulator
 
 
             var list = DevicesItemSource.ToList();
-            // The last area index is set to the current one so that the write-back in the
-            // DevicesItemSource setter goes to the area holding this device.
-            areasLastSelectedIndex = AreasSelectedIndex;
             DevicesItemSource = new ObservableCollection<Node>(list);
         }
 
         private void Button_Add_New_Variable_Click(object sender, RoutedEventArgs e)
         {
             // A new variable defaults to a double named after its position, with variation turned
-            // on.
+            // on. Without a selected device there is no variable list to add to.
+            if (VariablesItemSource == null)
+                return;
             var number = VariablesItemSource.Count + 1;
             var var = new Variable()
             {
@@ -409,8 +436,8 @@ namespace OPCUASimulator
                 dataStructureNode = new Node();
             }
             // On OK the area list is taken from the bound collection, so area add, remove and
-            // rename edits are kept.
-            dataStructureNode.Nodes = AreasItemSource.ToList();
+            // rename edits are kept; a dialog built without a node has none.
+            dataStructureNode.Nodes = AreasItemSource?.ToList();
             DialogResult = true;
             Close();
         }

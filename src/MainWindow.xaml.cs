@@ -23,8 +23,8 @@ namespace OPCUASimulator
 
     /// <summary>
     /// These are expanded tree nodes whose variable children the worker reads every second. Nodes
-    /// are added on expand and removed on collapse. The worker thread enumerates this list while
-    /// the UI thread changes it.
+    /// are added on expand and removed on collapse. The worker thread copies this list while the
+    /// UI thread changes it, both under a lock on the list.
     /// </summary>
     List<TreeGridObject> parentsWithAttributesToRequestRead = new List<TreeGridObject>();
 
@@ -344,8 +344,9 @@ namespace OPCUASimulator
       this._worker.ProgressChanged += Worker_ProgressChanged;
       this._worker.WorkerReportsProgress = true;
       this._worker.WorkerSupportsCancellation = true;
-      // This dereferences simulatorConfiguration, so the file must parse at this point.
-      this.connectionInfo = new ConnectionInfo(this.Dispatcher, simulatorConfiguration.SimulatorControl);
+      // Without a configuration the connection takes the settings the window was given, else its
+      // defaults.
+      this.connectionInfo = new ConnectionInfo(this.Dispatcher, simulatorConfiguration != null ? simulatorConfiguration.SimulatorControl : simulatorControl ?? new SimulatorControl { ServerPort = ServerPort, SecuritySettings = new SecuritySettings { None = NoneSecurity } });
       this.ServerUrl = this.connectionInfo.GetOPCServerUrl();
       if (IsMinimized)
       {
@@ -358,7 +359,7 @@ namespace OPCUASimulator
 
     private void Current_Exit(object sender, ExitEventArgs e)
     {
-      simulatorConfiguration.SaveXmlConfigurationFile(IsMinimized, out var ignoreString);
+      simulatorConfiguration?.SaveXmlConfigurationFile(IsMinimized, out var ignoreString);
       Dispose();
     }
 
@@ -416,7 +417,11 @@ namespace OPCUASimulator
           return;
         }
         connectionInfo.SimulateValues();
-        var localList = parentsWithAttributesToRequestRead;
+        List<TreeGridObject> localList;
+        lock (parentsWithAttributesToRequestRead)
+        {
+          localList = parentsWithAttributesToRequestRead.ToList();
+        }
         if (localList.Count >= 1)
         {
           var ch = new List<TreeGridObject>();
@@ -429,11 +434,11 @@ namespace OPCUASimulator
             }
           }
 
-          // If the server has stopped, the loop ends without setting Cancel, so RunWorkerCompleted
-          // does not restart it.
+          // If the server has stopped, the loop ends and reports the stop as cancelled like a
+          // cancel does, so a start that waited for the worker runs in RunWorkerCompleted.
           if (!connectionInfo.IsRunning)
           {
-            return;
+            break;
           }
           foreach (var child in ch)
           {
@@ -465,6 +470,12 @@ namespace OPCUASimulator
       try
       {
         StatusMessage = "Starting Server...";
+        // While the worker of the last run is still finishing, the start waits for it to complete.
+        if (_worker.IsBusy)
+        {
+          shouldReconect = true;
+          return;
+        }
         // With no policy chosen, None is turned on so the server offers at least one endpoint.
         if(NoneSecurity == false && Basic256Security == false && Basic128Rsa15Security == false && Basic256Sha256Security == false)
         {
@@ -493,6 +504,7 @@ namespace OPCUASimulator
           _worker.RunWorkerAsync();
           IsServerRunning = connectionInfo.IsRunning;
           StatusMessage = string.Format("Server Status : Running || Total Number of Tags: {0}", simulatorConfiguration.GetTotalNumberOfVariablesInServer());
+          connectionInfo.OnClientConnectionUpdate -= ConnectionInfo_OnClientConnectionUpdate;
           connectionInfo.OnClientConnectionUpdate += ConnectionInfo_OnClientConnectionUpdate;
         }
         ReinitializeTreeGrid();
@@ -514,6 +526,10 @@ namespace OPCUASimulator
     private void Button_OpenEditStructure_Click(object sender, RoutedEventArgs e)
     {
       // Only the first top-level node is edited, so Nodes must contain at least one entry.
+      if (simulatorConfiguration == null)
+      {
+        return;
+      }
       var dlg = new DlgEditXmlDataStructure(simulatorConfiguration.DataStructure.Nodes[0]);
       if (dlg.ShowDialog() == true)
       {
@@ -642,7 +658,10 @@ namespace OPCUASimulator
       }
       if (hasAtleastOneBranch && !parentsWithAttributesToRequestRead.Contains(data))
       {
-        parentsWithAttributesToRequestRead.Add(data);
+        lock (parentsWithAttributesToRequestRead)
+        {
+          parentsWithAttributesToRequestRead.Add(data);
+        }
       }
       // Children are replaced on every expand, so values shown earlier are cleared until the next
       // read.
@@ -681,7 +700,10 @@ namespace OPCUASimulator
             ParseChildNodes(node.ChildNodes);
           }else if (parentsWithAttributesToRequestRead.Contains(data.Parent))
           {
-            parentsWithAttributesToRequestRead.Remove(data.Parent);
+            lock (parentsWithAttributesToRequestRead)
+            {
+              parentsWithAttributesToRequestRead.Remove(data.Parent);
+            }
           }
         }
       }

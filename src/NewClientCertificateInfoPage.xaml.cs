@@ -138,12 +138,11 @@ namespace OPCUASimulator
             CommonName = certificate.CommonName;
             ApplicationURI = certificate.ApplicationUri;
 
-            // The organization is taken from the issuer name, not the subject. It is everything
-            // after the first "O=", so any later fields are included too.
-            int indexInSubjectName = certificate.IssuerName.IndexOf("O=");
+            // The organization is the subject's "O=" field, up to the next comma.
+            int indexInSubjectName = certificate.SubjectName.IndexOf("O=");
             if (indexInSubjectName >= 0)
             {
-                Organzation = certificate.IssuerName.Substring(indexInSubjectName + "O=".Length);
+                Organzation = certificate.SubjectName.Substring(indexInSubjectName + "O=".Length).Split(',')[0];
             }
 
             // Domain names are joined with commas, and the trailing comma is trimmed. For example,

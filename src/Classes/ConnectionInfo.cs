@@ -41,7 +41,6 @@ namespace OPCUASimulator.Classes
         ServerInternalClient ServerInternalClient;
         Random Random;
         Dispatcher Dispatcher; 
-        bool isInsideApplicationUntrustedCertificate;
         SimulatorControl simulatorControl;
         bool autoTrustClientCertificates;
 
@@ -214,7 +213,7 @@ namespace OPCUASimulator.Classes
             catch (Exception e)
             {
                 error = e.Message;
-                if (e.InnerException != null && String.IsNullOrEmpty(e.InnerException.Message))
+                if (e.InnerException != null && !String.IsNullOrEmpty(e.InnerException.Message))
                 {
                     error += ", " + e.InnerException.Message;
                 }
@@ -259,7 +258,7 @@ namespace OPCUASimulator.Classes
             catch (Exception e)
             {
                 error = e.Message;
-                if (e.InnerException != null && String.IsNullOrEmpty(e.InnerException.Message))
+                if (e.InnerException != null && !String.IsNullOrEmpty(e.InnerException.Message))
                 {
                     error += ", " + e.InnerException.Message;
                 }
@@ -504,10 +503,11 @@ namespace OPCUASimulator.Classes
 
         private void Application_UntrustedCertificate(object sender, UntrustedCertificateEventArgs e)
         {
-            if (!isInsideApplicationUntrustedCertificate)
+            // A certificate that arrives on a server thread is handled on the UI thread, which
+            // shows the dialog.
+            if (Dispatcher != null && !Dispatcher.CheckAccess())
             {
-                isInsideApplicationUntrustedCertificate = true;
-                Dispatcher?.Invoke(() =>
+                Dispatcher.Invoke(() =>
                 {
                     Application_UntrustedCertificate(sender, e);
                 });
@@ -533,11 +533,9 @@ namespace OPCUASimulator.Classes
                     e.Persist = true;
                     e.TrustedStore.Add(e.Certificate, true, false);
                 }
-                isInsideApplicationUntrustedCertificate = false;
             }
             else
             {
-                isInsideApplicationUntrustedCertificate = false;
                 e.Accept = false;
             }
 
@@ -596,13 +594,16 @@ namespace OPCUASimulator.Classes
             }
 
             var connectionInfo = new OpcClientConnectionInfo() { Name = sessionName, ConnectedAtTime = connectionDateTime, DisconnectedAtTime = "" };
-            int index = ListOfClients.FindIndex(c => c.Name == sessionName);
-            if (index > -1)
+            lock (ListOfClients)
             {
-                ListOfClients.RemoveAt(index);
-            }
+                int index = ListOfClients.FindIndex(c => c.Name == sessionName);
+                if (index > -1)
+                {
+                    ListOfClients.RemoveAt(index);
+                }
 
-            ListOfClients.Add(connectionInfo);
+                ListOfClients.Add(connectionInfo);
+            }
             RaiseEventOnClientConnectionUpdate(ListOfClients);
         }
 

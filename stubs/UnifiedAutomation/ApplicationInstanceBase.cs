@@ -108,6 +108,7 @@ namespace UnifiedAutomation.UaBase
     {
         string CommonName { get; }
         string ApplicationUri { get; }
+        string SubjectName { get; }
         string IssuerName { get; }
         IList<string> DomainNames { get; }
         AsymmetricAlgorithm PublicKey { get; }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using OPCUASimulator.Classes.XmlParser;
 using Xunit;
@@ -20,9 +19,26 @@ namespace OPCUASimulator.Tests
         public void VariablesOfNestedNodesAreCounted()
         {
             var area = Node.CreateDefaultAreaNode(1);
-            area.Variables = new List<Variable>();
 
+            Assert.Null(area.Variables);
             Assert.Equal(8, area.GetNumberOfVariablesInBranch());
+        }
+
+        [Fact]
+        public void DefaultNodesCloneWithCopiedLists()
+        {
+            var area = Node.CreateDefaultAreaNode(1);
+            var motor = area.Nodes[0];
+
+            var areaClone = area.Clone();
+            var motorClone = motor.Clone();
+
+            Assert.Equal(new[] { "Motor1", "Controller1" }, areaClone.Nodes.Select(x => x.Name));
+            Assert.NotSame(motor, areaClone.Nodes[0]);
+            Assert.Null(areaClone.Variables);
+            Assert.Equal(motor.Variables, motorClone.Variables);
+            Assert.NotSame(motor.Variables, motorClone.Variables);
+            Assert.Null(motorClone.Nodes);
         }
     }
 }

@@ -35,6 +35,19 @@ namespace OPCUASimulator.Tests
         }
 
         [Fact]
+        public void FractionalDoubleLimitsAreKept()
+        {
+            var variable = new Variable { Name = "Voltage", Type = "Double", MinAsString = "12.5", MaxAsString = "12.75", VariationFlagAsString = "True" };
+
+            variable.SimulateNewValue(new Random(7));
+
+            Assert.Equal("12.5", variable.MinAsString);
+            Assert.Equal("12.75", variable.MaxAsString);
+            var value = Assert.IsType<double>(variable.Value);
+            Assert.True(value >= 12.5 && value < 12.75, $"Voltage {value}");
+        }
+
+        [Fact]
         public void ReversedLimitsAreSwappedAndWrittenBackBeforeAValueIsDrawn()
         {
             var variable = new Variable { Name = "Speed", Type = "Integer", MinAsString = "60", MaxAsString = "40", VariationFlagAsString = "True" };

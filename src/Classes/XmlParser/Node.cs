@@ -58,16 +58,12 @@ namespace OPCUASimulator.Classes.XmlParser
 
 
         /// <summary>
-        /// Returns 0 for a node without a Variables list even when its children hold variables, so
-        /// an area made only of child nodes counts as empty.
+        /// Counts the node's own variables, none when it has no Variables list, and those of all
+        /// its child nodes.
         /// </summary>
         public int GetNumberOfVariablesInBranch()
         {
-            if (Variables == null) 
-            { 
-                return 0; 
-            }
-            int count = Variables.Count;
+            int count = Variables == null ? 0 : Variables.Count;
             if (Nodes == null || Nodes.Count < 1) 
             { 
                 return count; 
@@ -80,12 +76,13 @@ namespace OPCUASimulator.Classes.XmlParser
         }
 
         /// <summary>
-        /// Copies the lists but shares the Node and Variable items they hold; throws if Nodes or
-        /// Variables is null.
+        /// Clones the child nodes and copies the Variables list, sharing the Variable items it
+        /// holds, so a dialog can change the clone's lists without touching this node; a missing
+        /// list stays null.
         /// </summary>
         public Node Clone()
         {
-            return new Node { Nodes = new List<Node>(Nodes), ParentNodeId = this.ParentNodeId, NodeId = this.NodeId, InstanceNamespaceIndex = this.InstanceNamespaceIndex, FullName = this.FullName, Name = this.Name, Variables = new List<Variable>(Variables) };
+            return new Node { Nodes = Nodes?.ConvertAll(node => node.Clone()), ParentNodeId = this.ParentNodeId, NodeId = this.NodeId, InstanceNamespaceIndex = this.InstanceNamespaceIndex, FullName = this.FullName, Name = this.Name, Variables = Variables == null ? null : new List<Variable>(Variables) };
         }
 
         /// <summary>

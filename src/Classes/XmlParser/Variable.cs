@@ -97,12 +97,11 @@ namespace OPCUASimulator.Classes.XmlParser
                 }
                 else if (VarType == VariableType.Long)
                 {
-                    return TConvert.To<long>(ConvertValueToIntInvariantCulture(minAsString));
+                    return TConvert.To<long>(ConvertValueToInvariantCulture(minAsString));
                 }
                 else if (VarType == VariableType.Double)
                 {
-                    // Double bounds are cut to int here, so a minimum of 12.5 reads back as 12.
-                    return ConvertValueToIntInvariantCulture(minAsString);
+                    return ConvertValueToInvariantCulture(minAsString);
                 }
                 return "";
             }
@@ -158,11 +157,11 @@ namespace OPCUASimulator.Classes.XmlParser
                 }
                 else if (VarType == VariableType.Long)
                 {
-                    return TConvert.To<long>(ConvertValueToIntInvariantCulture(maxAsString));
+                    return TConvert.To<long>(ConvertValueToInvariantCulture(maxAsString));
                 }
                 else if (VarType == VariableType.Double)
                 {
-                    return ConvertValueToIntInvariantCulture(maxAsString);
+                    return ConvertValueToInvariantCulture(maxAsString);
                 }
                 return "";
             }
@@ -280,8 +279,8 @@ namespace OPCUASimulator.Classes.XmlParser
             object newValue = null;
             if (VarType == VariableType.String)
             {
-                // Length is always the default 10, regardless of Max.
-                newValue = GetRandomString(DEFAULT_STRING_LENGTH, random);
+                // Max is the length, 10 by default.
+                newValue = GetRandomString(Max, random);
             }
             else if (VarType == VariableType.Boolean)
             {
@@ -305,10 +304,10 @@ namespace OPCUASimulator.Classes.XmlParser
             }
             else if (VarType == VariableType.Long)
             {
-                // Long limits are narrowed to int so they fit Random.Next.
-                int min = TConvert.ToInt(Min);
-                int max = TConvert.ToInt(Max);
-                newValue = TConvert.To<long>(random.Next(min, max));
+                // Scaled like Double, so limits beyond the int range keep their values.
+                long min = TConvert.To<long>(Min);
+                long max = TConvert.To<long>(Max);
+                newValue = min + (long)(random.NextDouble() * (max - min));
             }
 
             Value = newValue;
