@@ -116,7 +116,7 @@ namespace OPCUASimulator
         }
 
         var simulator = Classes.XmlParser.Simulator.CreateSimulatorClassFromConfigurationFile(configurationFile);
-        Classes.XmlParser.SimulatorControl simCtrlClone = null;
+        Classes.XmlParser.SimulatorControl simulatorControl = null;
         if (simulator != null)
         {
           if (shouldSetAutoStart)
@@ -137,12 +137,12 @@ namespace OPCUASimulator
           }
           // Command-line overrides are written back to the file before the window loads it again.
           simulator.SaveXmlConfigurationFile(out var saveMessage);
-          simCtrlClone = simulator.SimulatorControl;
+          simulatorControl = simulator.SimulatorControl;
         }
 
-        // simCtrlClone stays null when the configuration could not be parsed. The window then uses
-        // its own defaults.
-        MainWindow window = new MainWindow(configurationFile,simCtrlClone);
+        // simulatorControl stays null when the configuration could not be parsed. The window then
+        // uses its own defaults.
+        MainWindow window = new MainWindow(configurationFile,simulatorControl);
         window.Show();
       }
       catch (Exception ex)

@@ -394,7 +394,7 @@ namespace OPCUASimulator
             if (VariablesItemSource == null)
                 return;
             var number = VariablesItemSource.Count + 1;
-            var var = new Variable()
+            var variable = new Variable()
             {
                 Name = $"Variable{number}",
                 Type = "double",
@@ -402,7 +402,7 @@ namespace OPCUASimulator
             };
             #region adding variable at runtime to see if the observableCollection updates as it should
             var list = VariablesItemSource.ToList();
-            list.Add(var);
+            list.Add(variable);
             VariablesItemSource = new ObservableCollection<Variable>(list);
             VariableSelectedIndex = VariablesItemSource.Count - 1;
             #endregion

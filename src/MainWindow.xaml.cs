@@ -424,13 +424,13 @@ namespace OPCUASimulator
         }
         if (localList.Count >= 1)
         {
-          var ch = new List<TreeGridObject>();
+          var variableChildren = new List<TreeGridObject>();
           foreach (var parentNode in localList)
           {
             var childVarList = parentNode.Children.Where(x => x.IsBranch == false).ToList();
             if (childVarList != null && childVarList.Count > 0)
             {
-              ch.AddRange(childVarList);
+              variableChildren.AddRange(childVarList);
             }
           }
 
@@ -440,9 +440,9 @@ namespace OPCUASimulator
           {
             break;
           }
-          foreach (var child in ch)
+          foreach (var child in variableChildren)
           {
-            var dataValue = connectionInfo.ReadNodeId(child.NodeId, Attributes.Value, out var data);
+            var dataValue = connectionInfo.ReadNodeId(child.NodeId, Attributes.Value, out var error);
             {
               if (dataValue != null && dataValue.Value != null)
               {
@@ -485,9 +485,9 @@ namespace OPCUASimulator
         
         // The current UI settings are pushed to the connection before it starts.
         connectionInfo.SetSimulatorControl(simulatorConfiguration.SimulatorControl);
-        if (!connectionInfo.StartServer(out var statusMessage))
+        if (!connectionInfo.StartServer(out var error))
         {
-          string err = "Error Starting Server :: " + statusMessage;
+          string err = "Error Starting Server :: " + error;
 
           StatusMessage = err;
           return;
@@ -537,7 +537,7 @@ namespace OPCUASimulator
         // The whole tree is replaced by the single edited node.
         simulatorConfiguration.DataStructure.Nodes = new List<Node>() { dlg.GetEditedDataStructureNode() };
         // Loaded again from the saved file, so added and renamed nodes get their full names.
-        if (simulatorConfiguration.SaveXmlConfigurationFile(out var mater))
+        if (simulatorConfiguration.SaveXmlConfigurationFile(out var error))
         {
           simulatorConfiguration = Simulator.CreateSimulatorClassFromConfigurationFile(customConfigFile);
         }
@@ -647,16 +647,16 @@ namespace OPCUASimulator
       {
         return;
       }
-      bool hasAtleastOneBranch = false;
+      bool hasAtLeastOneVariable = false;
       foreach (var child in children)
       {
         if (child.IsBranch == false)
         {
-          hasAtleastOneBranch = true;
+          hasAtLeastOneVariable = true;
           break;
         }
       }
-      if (hasAtleastOneBranch && !parentsWithAttributesToRequestRead.Contains(data))
+      if (hasAtLeastOneVariable && !parentsWithAttributesToRequestRead.Contains(data))
       {
         lock (parentsWithAttributesToRequestRead)
         {

@@ -160,7 +160,7 @@ namespace OPCUASimulator.Classes
             variableNode = null;
             try
             {
-                variableNode = CreateVariableSettings(variable);
+                variableNode = CreateVariableNode(variable);
                 return variableNode != null;
             }
             catch (Exception e)
@@ -428,7 +428,7 @@ namespace OPCUASimulator.Classes
 
         }
 
-        private VariableNode CreateVariableSettings(Variable variable)
+        private VariableNode CreateVariableNode(Variable variable)
         {
             variable.InstanceNamespaceIndex = OpcNode.SimulatorAttributesNamespaceIndex;
             CreateVariableSettings variableSettings = NewVariableSettings(variable);

@@ -222,9 +222,9 @@ namespace OPCUASimulator.Classes
             {
                 foreach (object attribute in (object[])PlatformUtils.GetCustomAttributes(staticAssembly, true))
                 {
-                    if (attribute is AssemblyProductAttribute titleAttribute)
+                    if (attribute is AssemblyProductAttribute productAttribute)
                     {
-                        productName = titleAttribute.Product;
+                        productName = productAttribute.Product;
                         break;
                     }
                 }

@@ -178,11 +178,11 @@ namespace OPCUASimulator.Classes.TreeGrid
             get
             {
                 string returnString = Name;
-                TreeGridObject parent = this;
-                while (parent.parent != null)
+                TreeGridObject current = this;
+                while (current.parent != null)
                 {
-                    returnString = $"{parent.parent.Name}{(returnString.StartsWith("[") ? "" : MainWindow.OPCUA_SEPARATOR)}{returnString}";
-                    parent = parent.parent;
+                    returnString = $"{current.parent.Name}{(returnString.StartsWith("[") ? "" : MainWindow.OPCUA_SEPARATOR)}{returnString}";
+                    current = current.parent;
                 }
                 return returnString;
             }

@@ -23,11 +23,11 @@ namespace OPCUASimulator.Classes.XmlParser
         {
             try
             {
-                XmlSerializer ddLoadSer = new XmlSerializer(typeof(Simulator));
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(Simulator));
                 Simulator simulator = null;
                 using (StreamReader reader = new StreamReader(xmlFile))
                 {
-                    simulator = (Simulator)ddLoadSer.Deserialize(reader);
+                    simulator = (Simulator)xmlSerializer.Deserialize(reader);
                 }
 
                 simulator.ConfigurationFile = xmlFile;
