@@ -169,8 +169,7 @@ namespace OPCUASimulator
           // "Foo, Version=..." requested by an executable in "C:\app\bin\" resolves to
           // "C:\app\bin\..\Foo.dll".
           string fullPath = dir + ".." + Path.DirectorySeparatorChar + parts[0] + ".dll";
-          var assm = Assembly.LoadFrom(fullPath);
-          return assm;
+          return Assembly.LoadFrom(fullPath);
         }
       }
       catch

@@ -487,9 +487,7 @@ namespace OPCUASimulator
         connectionInfo.SetSimulatorControl(simulatorConfiguration.SimulatorControl);
         if (!connectionInfo.StartServer(out var error))
         {
-          string err = "Error Starting Server :: " + error;
-
-          StatusMessage = err;
+          StatusMessage = "Error Starting Server :: " + error;
           return;
         }
 

@@ -161,9 +161,9 @@ namespace OPCUASimulator
 
             // The key size is shown only for RSA keys from this provider; for any other key type
             // it stays null.
-            if (certificate.PublicKey is System.Security.Cryptography.RSACryptoServiceProvider)
+            if (certificate.PublicKey is System.Security.Cryptography.RSACryptoServiceProvider rsaKey)
             {
-                KeySize = (certificate.PublicKey as System.Security.Cryptography.RSACryptoServiceProvider).KeySize.ToString();
+                KeySize = rsaKey.KeySize.ToString();
             }
 
             // Validity dates are shown as month/day/year.

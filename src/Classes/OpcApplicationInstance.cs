@@ -189,7 +189,7 @@ namespace OPCUASimulator.Classes
             Assembly staticAssembly = PlatformUtils.GetEntryAssembly();
             if (staticAssembly != null)
             {
-                foreach (object attribute in (object[])PlatformUtils.GetCustomAttributes(staticAssembly, true))
+                foreach (object attribute in PlatformUtils.GetCustomAttributes(staticAssembly, true))
                 {
                     if (attribute is AssemblyTitleAttribute titleAttribute)
                     {
@@ -220,7 +220,7 @@ namespace OPCUASimulator.Classes
             Assembly staticAssembly = PlatformUtils.GetEntryAssembly();
             if (staticAssembly != null)
             {
-                foreach (object attribute in (object[])PlatformUtils.GetCustomAttributes(staticAssembly, true))
+                foreach (object attribute in PlatformUtils.GetCustomAttributes(staticAssembly, true))
                 {
                     if (attribute is AssemblyProductAttribute productAttribute)
                     {

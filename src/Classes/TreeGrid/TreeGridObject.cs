@@ -88,11 +88,9 @@ namespace OPCUASimulator.Classes.TreeGrid
                 {
                     return "";
                 }
-                DateTime ts = Timestamp;
                 // The stored timestamp is treated as UTC and shown in local time with the general
                 // date pattern.
-                ts = ts.ToLocalTime();
-                return ts.ToString("G");
+                return Timestamp.ToLocalTime().ToString("G");
             }
         }
 

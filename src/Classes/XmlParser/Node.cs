@@ -93,11 +93,9 @@ namespace OPCUASimulator.Classes.XmlParser
         {            
             Node areaNode = new Node { Name = $"Area{seed}", Nodes = new List<Node>() };
  
-            Node motorNode1 = CreateDefaultMotorNode(1);
-            areaNode.Nodes.Add(motorNode1);
+            areaNode.Nodes.Add(CreateDefaultMotorNode(1));
 
-            Node controllerNode1 = CreateDefaultControllerNode(1);
-            areaNode.Nodes.Add(controllerNode1);
+            areaNode.Nodes.Add(CreateDefaultControllerNode(1));
 
 
             return areaNode;

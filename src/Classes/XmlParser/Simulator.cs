@@ -127,8 +127,7 @@ namespace OPCUASimulator.Classes.XmlParser
             {
                 foreach (var variable in node.Variables)
                 {
-                    var varFullName = fullName + MainWindow.OPCUA_SEPARATOR + variable.Name;
-                    variable.FullName = varFullName;
+                    variable.FullName = fullName + MainWindow.OPCUA_SEPARATOR + variable.Name;
                 }
             }
         }

@@ -293,14 +293,14 @@ namespace OPCUASimulator.Classes.XmlParser
                 int max = TConvert.ToInt(Max);
                 // Next excludes max, so Min 40 and Max 60 give 40 to 59; Next throws if min
                 // exceeds max, which the InitialValue swap above prevents.
-                newValue = TConvert.ToInt(random.Next(min, max));
+                newValue = random.Next(min, max);
             }
             else if (VarType == VariableType.Double)
             {
                 double min = TConvert.ToDouble(Min);
                 double max = TConvert.ToDouble(Max);
                 // Scales [0,1) to [min,max); with -20 and 20, a draw of 0.75 gives 10.
-                newValue = TConvert.ToDouble(random.NextDouble() * (max - min) + min);
+                newValue = random.NextDouble() * (max - min) + min;
             }
             else if (VarType == VariableType.Long)
             {
